@@ -186,11 +186,10 @@ namespace Jjsg
         {
             if (MessageBox.Show("此操作将会退出游戏，确认退出吗？", UserInfo.Title, MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.OK)
             {
-                // The window is only hidden, so the game page is unloaded rather than left running
-                // out of sight.
+                // The game page is unloaded before the program shuts down.
                 this.GameBrowser.Navigate("about:blank");
                 this.EmbedPayWindow.Hide();
-                base.Hide();
+                Application.Current.Shutdown();
             }
         }
 
@@ -231,19 +230,19 @@ namespace Jjsg
                 keybd_event(0x41, 0, 0, UIntPtr.Zero);
             }
             /*swf右移动方向键*/
-            if (e.Key == Key.Right)
+            if (key == Key.Right)
             {
                 e.Handled = true;
                 keybd_event(0x44, 0, 0, UIntPtr.Zero);
             }
             /*swf上移动方向键*/
-            if (e.Key == Key.Up)
+            if (key == Key.Up)
             {
                 e.Handled = true;
                 keybd_event(0x57, 0, 0, UIntPtr.Zero);
             }
             /*swf下移动方向键*/
-            if (e.Key == Key.Down)
+            if (key == Key.Down)
             {
                 e.Handled = true;
                 keybd_event(0x53, 0, 0, UIntPtr.Zero);
@@ -263,19 +262,19 @@ namespace Jjsg
                 keybd_event(0x41, 0, KEYEVENTF_KEYUP, UIntPtr.Zero);
             }
             /*swf右移动方向键*/
-            if (e.Key == Key.Right)
+            if (key == Key.Right)
             {
                 e.Handled = true;
                 keybd_event(0x44, 0, KEYEVENTF_KEYUP, UIntPtr.Zero);
             }
             /*swf上移动方向键*/
-            if (e.Key == Key.Up)
+            if (key == Key.Up)
             {
                 e.Handled = true;
                 keybd_event(0x57, 0, KEYEVENTF_KEYUP, UIntPtr.Zero);
             }
             /*swf下移动方向键*/
-            if (e.Key == Key.Down)
+            if (key == Key.Down)
             {
                 e.Handled = true;
                 keybd_event(0x53, 0, KEYEVENTF_KEYUP, UIntPtr.Zero);

@@ -1,0 +1,17 @@
+namespace Jjsg
+{
+    using System.Windows;
+    using Jjsg.Class;
+
+    public partial class App : Application
+    {
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+            GameWindow gameWindow = new GameWindow();
+            gameWindow.Show();
+            // The game address is the first argument; without one the official site is opened.
+            gameWindow.GameBrowser.Navigate(e.Args.Length > 0 ? e.Args[0] : UserInfo.Website);
+        }
+    }
+}
