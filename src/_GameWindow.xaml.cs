@@ -122,7 +122,10 @@ namespace Jjsg
         {
             if (this.WindowState == System.Windows.WindowState.Maximized)
             {
-                this.EmbedPayWindow.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
+                // A startup location counts only at the first Show, so the pay window is centred on
+                // the primary screen, which the maximized borderless window fills.
+                this.EmbedPayWindow.Left = (SystemParameters.PrimaryScreenWidth - this.PayBorder.Width) / 2;
+                this.EmbedPayWindow.Top = (SystemParameters.PrimaryScreenHeight - this.PayBorder.Height) / 2;
                 // The maximize glyph is switched here, so every path that calls this keeps it in
                 // step with the window state.
                 this.maxicon.Text = "\uE675";
