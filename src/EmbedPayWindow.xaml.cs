@@ -1,6 +1,7 @@
 namespace Jjsg
 {
     using System.Collections;
+    using System.ComponentModel;
     using System.Windows;
     using Jjsg.Class;
     using Newtonsoft.Json;
@@ -52,6 +53,13 @@ namespace Jjsg
         private void close_Click(object sender, RoutedEventArgs e)
         {
             // Only hidden: GameWindow shows the same window again, and a closed one can't be shown.
+            this.Hide();
+        }
+
+        // Alt+F4 hides it as well; the program's shutdown ignores the cancel and closes it.
+        protected override void OnClosing(CancelEventArgs e)
+        {
+            e.Cancel = true;
             this.Hide();
         }
 
