@@ -24,26 +24,26 @@ namespace Jjsg
 
         private void GameBrowser_LoadCompleted(object sender, NavigationEventArgs e)
         {
-            HTMLDocument hTMLDocument = (HTMLDocument)this.GameBrowser.Document;
+            HTMLDocument document = (HTMLDocument)this.GameBrowser.Document;
             try
             {
-                string str = e.Uri.ToString();
+                string url = e.Uri.ToString();
                 // Pay details are read only when the address contains 05_guid. Values from an
                 // earlier load stay until a later address supplies new ones.
-                if (str.IndexOf("05_guid") > 0)
+                if (url.IndexOf("05_guid") > 0)
                 {
-                    Dictionary<string, string> ds = ParseQueryString(str);
-                    if (ds.ContainsKey("05_guid"))
+                    Dictionary<string, string> query = ParseQueryString(url);
+                    if (query.ContainsKey("05_guid"))
                     {
-                        this.EmbedPayWindow.user = ds["05_guid"];
+                        this.EmbedPayWindow.user = query["05_guid"];
                     }
-                    if (ds.ContainsKey("05_serverid"))
+                    if (query.ContainsKey("05_serverid"))
                     {
-                        this.EmbedPayWindow.serverid = ds["05_serverid"];
+                        this.EmbedPayWindow.serverid = query["05_serverid"];
                     }
-                    if (ds.ContainsKey("05_platform"))
+                    if (query.ContainsKey("05_platform"))
                     {
-                        this.EmbedPayWindow.platform = ds["05_platform"];
+                        this.EmbedPayWindow.platform = query["05_platform"];
                     }
                     else
                     {
@@ -52,14 +52,14 @@ namespace Jjsg
                     }
                 }
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
-                MessageBox.Show(exception1.ToString());
+                MessageBox.Show(ex.ToString());
             }
             // Runs even when parsing failed. Hides the page's scrollbars through both CSS and the
             // body's scroll attribute.
-            hTMLDocument.documentElement.style.overflow = "hidden";
-            hTMLDocument.body.setAttribute("scroll", "no", 1);
+            document.documentElement.style.overflow = "hidden";
+            document.body.setAttribute("scroll", "no", 1);
         }
 
         public void SuppressScriptErrors(WebBrowser wb, bool Hide)
@@ -90,7 +90,7 @@ namespace Jjsg
             {
                 // A single click on the bar drags the borderless window. A double click toggles
                 // maximize instead.
-                base.DragMove();
+                this.DragMove();
             }
         }
 
@@ -160,14 +160,14 @@ namespace Jjsg
 
         private void minimize_Click(object sender, RoutedEventArgs e)
         {
-            base.WindowState = System.Windows.WindowState.Minimized;
+            this.WindowState = System.Windows.WindowState.Minimized;
         }
 
         private void maxmize_Click(object sender, RoutedEventArgs e)
         {
-            if (base.WindowState == System.Windows.WindowState.Maximized)
+            if (this.WindowState == System.Windows.WindowState.Maximized)
             {
-                base.WindowState = System.Windows.WindowState.Normal;
+                this.WindowState = System.Windows.WindowState.Normal;
                 if (!this.firstmini)
                 {
                     // Only the first restore shrinks the window to 70% of the primary screen, so
@@ -180,7 +180,7 @@ namespace Jjsg
             }
             else
             {
-                base.WindowState = System.Windows.WindowState.Maximized;
+                this.WindowState = System.Windows.WindowState.Maximized;
                 this.MoveEmbedPayWindow();
             }
         }
